@@ -90,7 +90,7 @@ namespace SOLNOTEC.Devices
     public string setAddress(int start, DmxFixture fixture)
     {
       onConsole?.Invoke(string.Format("DmxLight/setAddress() - ID({0}); start({1}); fixture({2})", ID, start, fixture));
-      return Owner.setAddress(this, start, fixture);
+      return Owner.LightDmx(this, start, fixture);
     }
 
     // Records where the light's channels begin and what fixture it is.
@@ -268,7 +268,7 @@ namespace SOLNOTEC.Devices
         Mode = SOLNOTECLightMode.hsv;
 
         // Off is sent as black.
-        Owner.setOutput(this);
+        Owner.StageLight(this);
       }
       catch (Exception e)
       {

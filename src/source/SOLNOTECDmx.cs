@@ -128,7 +128,7 @@ namespace SOLNOTEC.Devices {
                     for (index = 1; index <= count; index++) {
                         DmxLight light;
 
-                        light = lights.FirstOrDefault(b => b.ID == index);
+                        light = lights.FirstOrDefault(b => b.Number == index);
 
                         if (light == null) {
                             light = new DmxLight(this, index) { onConsole = onConsole, onException = onException };
@@ -142,7 +142,7 @@ namespace SOLNOTEC.Devices {
                         }
                     }
 
-                    foreach (DmxLight stale in lights.Where(b => b.ID > count)) {
+                    foreach (DmxLight stale in lights.Where(b => b.Number > count)) {
                         clearLight(stale);
 
                         stale.isAvailable = false;
@@ -201,7 +201,7 @@ namespace SOLNOTEC.Devices {
                 }
 
                 clearLight(lightIn);
-                lightIn.Place(topSlot, fixture);
+                lightIn.place(topSlot, fixture);
                 writeLight(lightIn);
 
                 resend = sent;
@@ -247,13 +247,14 @@ namespace SOLNOTEC.Devices {
                         return;
                     }
 
-                    node = new DmxNode(from.Address.ToString(), data);
+                    node = DmxNode.read(from, data);
 
-                    if (node.isReplyLike) {
+                    if (node != null) {
                         onConsole?.Invoke("/Find:" + node.ToString());
 
                         lock (nodes) {
-                            nodes.merge(node);
+                            nodes.RemoveAll(b => b.Address == node.Address);
+                            nodes.Add(node);
                         }
                     }
                 };
@@ -333,7 +334,7 @@ namespace SOLNOTEC.Devices {
                 return;
             }
 
-            data = lo.Levels();
+            data = lo.data();
 
             Array.Copy(data, 0, levels, lo.Start - 1, data.Length);
         }
