@@ -61,8 +61,10 @@ namespace ArtNetNode
                     handle(from, packet);
                 }
             }
-            catch (ObjectDisposedException) { }
-            catch (SocketException) { }
+            catch (Exception)
+            {
+                // Closed.
+            }
         }
 
         // An ArtPoll: "Art-Net", a zero, and OpCode 0x2000 low byte first.
