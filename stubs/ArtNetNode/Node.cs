@@ -36,7 +36,7 @@ namespace ArtNetNode
             polls.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             polls.Client.Bind(new IPEndPoint(IPAddress.Any, artNetPort));
 
-            replies = new UdpClient(new IPEndPoint(this.address, 0));
+            replies = new UdpClient(new IPEndPoint(this.address, 0)) { EnableBroadcast = true };
             data = new UdpClient(new IPEndPoint(this.address, port));
 
             new Thread(() => receive(polls, poll)) { IsBackground = true }.Start();
@@ -84,7 +84,9 @@ namespace ArtNetNode
             reply[173] = 1;
             new byte[] { 0x02, 0x00 }.Concat(address.GetAddressBytes()).ToArray().CopyTo(reply, 201);
 
-            replies.Send(reply, reply.Length, from);
+            // Broadcast, as Art-Net's earlier versions do, so that every
+            // controller listening on the port on loopback hears it.
+            replies.Send(reply, reply.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), from.Port));
         }
 
         // An E1.31 data packet: the universe at 113, the property count at
