@@ -136,7 +136,7 @@ namespace SOLNOTEC.License
       // The first of the names whose line carries a version.
       foreach (string name in new[] {"Master", "CP4S"})
       {
-        Match match = Regex.Match(response ?? string.Empty, Regex.Escape(name) + @".*v(\d+)\.(\d+)\.(\d+)");
+        Match match = Regex.Match(response ?? string.Empty, Regex.Escape(name) + @".*v((\d+)\.(\d+)\.\d+)");
 
         if (match.Success)
         {

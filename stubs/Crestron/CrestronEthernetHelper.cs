@@ -11,12 +11,14 @@ namespace Crestron.SimplSharp
             GET_MAC_ADDRESS,
         }
 
-        /// <summary>The MAC address of this machine's first interface that has one, as aa:bb:cc:dd:ee:ff.</summary>
+        /// <summary>The MAC address of this machine's first interface that has one (loopback's where none other has), as aa:bb:cc:dd:ee:ff.</summary>
         public static string GetEthernetParameter(ETHERNET_PARAMETER_TO_GET parameter, short adapter)
         {
             var bytes = NetworkInterface.GetAllNetworkInterfaces()
                 .Select(n => n.GetPhysicalAddress().GetAddressBytes())
-                .FirstOrDefault(b => b.Length == 6 && b.Any(x => x != 0));
+                .Where(b => b.Length == 6)
+                .OrderBy(b => b.All(x => x == 0))
+                .FirstOrDefault();
 
             return bytes == null ? string.Empty : string.Join(":", bytes.Select(b => b.ToString("x2")));
         }
