@@ -14,6 +14,9 @@ namespace ArtNetNode
     {
         public const int artNetPort = 6454;
 
+        // Polls are broadcast, and the node hears them on loopback only.
+        private static readonly IPAddress loopbackBroadcast = IPAddress.Parse("127.255.255.255");
+
         /// <summary>Raised for each sACN data packet, by its universe and levels.</summary>
         public Action<int, byte[]> onLevels;
 
@@ -34,7 +37,7 @@ namespace ArtNetNode
 
             polls = new UdpClient(AddressFamily.InterNetwork);
             polls.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            polls.Client.Bind(new IPEndPoint(IPAddress.Any, artNetPort));
+            polls.Client.Bind(new IPEndPoint(loopbackBroadcast, artNetPort));
 
             replies = new UdpClient(new IPEndPoint(this.address, 0)) { EnableBroadcast = true };
             data = new UdpClient(new IPEndPoint(this.address, port));
@@ -86,7 +89,7 @@ namespace ArtNetNode
 
             // Broadcast, as Art-Net's earlier versions do, so that every
             // controller listening on the port on loopback hears it.
-            replies.Send(reply, reply.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), from.Port));
+            replies.Send(reply, reply.Length, new IPEndPoint(loopbackBroadcast, from.Port));
         }
 
         // An E1.31 data packet: the universe at 113, the property count at
