@@ -22,11 +22,8 @@ namespace SOLNOTEC.SDK.Platform
 
         #region "Declarations"
 
-        private DriverControllerCreationArgs creationArgs;
         private DriverImplementationResources resources;
-        private SOLNOTECBaseDevice device;
         private string moduleName;
-        private string sku;
         private string step = string.Empty;
 
         private SOLNOTECDebugSwitch debugSwitch;
@@ -41,11 +38,8 @@ namespace SOLNOTEC.SDK.Platform
 
         protected CPLLCSDKPlatform(DriverControllerCreationArgs args, DriverImplementationResources resources, SOLNOTECBaseDevice device, string moduleName, string sku)
         {
-            creationArgs = args;
             this.resources = resources;
-            this.device = device;
             this.moduleName = moduleName;
-            this.sku = sku;
 
             debugSwitch = new SOLNOTECDebugSwitch(GetType().Assembly, moduleName, false) { onChanged = on => handleDebug() };
             debugSwitch.Start();
@@ -53,9 +47,6 @@ namespace SOLNOTEC.SDK.Platform
         #endregion
 
         #region "Properties"
-
-        public SOLNOTECBaseDevice Device { get { return device; } }
-        public string Sku { get { return sku; } }
 
         /// <summary>What the host applies the configuration through.</summary>
         public DataDrivenConfigurationController ConfigurationController { get { return controller; } protected set { controller = value; } }
