@@ -42,9 +42,11 @@ namespace SOLNOTEC.Tests
                     {
                         SOLNOTECLicenseFiles.writeFlag(SOLNOTECLicensePaths.cForce, flag);
                         Assert.True(within(() => platform.onConsole != null));
+                        var log = platform.onConsole;
 
                         SOLNOTECLicenseFiles.delete(SOLNOTECLicensePaths.cForce, flag);
                         Assert.True(within(() => platform.onConsole == null));
+                        log("written while off");
                     }
                 }
             }
@@ -56,6 +58,7 @@ namespace SOLNOTEC.Tests
             Assert.Contains(Header.block0003 + "; INVALID: On", console.ToString());
             Assert.Contains(Header.block0003 + "; SOLNOTECDmx setConsole", console.ToString());
             Assert.Contains(Header.block0003 + "; INVALID: Off", console.ToString());
+            Assert.DoesNotContain("written while off", console.ToString());
         }
 
         [Fact]

@@ -176,6 +176,10 @@ namespace SOLNOTEC.License
       {
         logOn();
       }
+      else
+      {
+        Logger.Stop();
+      }
 
       onChanged?.Invoke(on);
     }
