@@ -116,9 +116,22 @@ namespace SOLNOTEC.Support
         {
           data = socket.Receive(ref from);
         }
-        catch (Exception)
+        catch (Exception e)
         {
-          // Closed.
+          if (!IsRunning)
+          {
+            // Closed.
+            return;
+          }
+
+          if ((e as SocketException)?.SocketErrorCode == SocketError.ConnectionReset)
+          {
+            // An earlier send was refused; the socket still receives.
+            continue;
+          }
+
+          onException?.Invoke("SOLNOTECUdp/atReceive()", e);
+          IsRunning = false;
           return;
         }
 
