@@ -55,9 +55,9 @@ namespace SOLNOTEC.Tests
                 Console.SetOut(standard);
             }
 
-            Assert.Contains(Header.block0003 + "; INVALID: On", console.ToString());
-            Assert.Contains(Header.block0003 + "; SOLNOTECDmx setConsole", console.ToString());
-            Assert.Contains(Header.block0003 + "; INVALID: Off", console.ToString());
+            Assert.Contains(Header.moduleName + "; INVALID: On", console.ToString());
+            Assert.Contains(Header.moduleName + "; SOLNOTECDmx setConsole", console.ToString());
+            Assert.Contains(Header.moduleName + "; INVALID: Off", console.ToString());
             Assert.DoesNotContain("written while off", console.ToString());
         }
 

@@ -29,14 +29,14 @@ namespace SOLNOTEC.Tests
 
         private static ConfigurationItemErrors configure(Platform platform, string address, long port, long universe, long lights)
         {
-            return apply(platform.ConfigurationController, Header.block0009, (Header.block0021, address), (Header.block0022, port), (Header.block0010, universe), (Header.block0013, lights));
+            return apply(platform.ConfigurationController, Header.dmxStep, (Header.addressItem, address), (Header.portItem, port), (Header.universeItem, universe), (Header.lightsItem, lights));
         }
 
         private static ConfigurationItemErrors pair(Platform platform, int number, long start, string fixture)
         {
             var paired = platform.PairedDevices["DmxLight-" + number];
 
-            return apply(paired.UxPairing.ConfigurationController, CPLLCSDKPairedLight.pairingStep, (Header.block0032, start), (Header.block0035, fixture));
+            return apply(paired.UxPairing.ConfigurationController, CPLLCSDKPairedLight.pairingStep, (Header.startItem, start), (Header.fixtureItem, fixture));
         }
 
         [Fact]
@@ -78,11 +78,11 @@ namespace SOLNOTEC.Tests
         {
             using (var platform = create())
             {
-                Assert.Equal(Header.block0025, configure(platform, string.Empty, 5568, 1, 1)[Header.block0021]);
+                Assert.Equal(Header.noNodeFound, configure(platform, string.Empty, 5568, 1, 1)[Header.addressItem]);
 
                 using (new NodeListener("127.0.0.2"))
                 using (new NodeListener("127.0.0.4", 5569))
-                    Assert.StartsWith("2 Art-Net nodes were found", configure(platform, string.Empty, 5568, 1, 1)[Header.block0021]);
+                    Assert.StartsWith("2 Art-Net nodes were found", configure(platform, string.Empty, 5568, 1, 1)[Header.addressItem]);
 
                 Assert.Empty(platform.PairedDevices);
             }
@@ -93,12 +93,12 @@ namespace SOLNOTEC.Tests
         {
             using (var platform = create())
             {
-                Assert.Equal("Invalid IP address", configure(platform, "300.1.1.1", 5568, 1, 1)[Header.block0021]);
+                Assert.Equal("Invalid IP address", configure(platform, "300.1.1.1", 5568, 1, 1)[Header.addressItem]);
 
                 var errors = configure(platform, "127.0.0.1", 5568, 0, 171);
                 Assert.Equal(new[] { "Universe must be in range 1-63999", "Lights must be in range 1-170" }, errors.Values);
 
-                Assert.Equal("Lights is required", apply(platform.ConfigurationController, Header.block0009, (Header.block0013, string.Empty))[Header.block0013]);
+                Assert.Equal("Lights is required", apply(platform.ConfigurationController, Header.dmxStep, (Header.lightsItem, string.Empty))[Header.lightsItem]);
                 Assert.Empty(platform.PairedDevices);
             }
         }
@@ -111,10 +111,10 @@ namespace SOLNOTEC.Tests
                 configure(platform, "127.0.0.1", 15568, 1, 2);
                 Assert.Null(pair(platform, 1, 1, "RGB"));
 
-                Assert.Equal("Channel 3 conflicts with Dmx Light #1 occupying 1-3", pair(platform, 2, 3, "RGB")[Header.block0032]);
-                Assert.Equal("Fixture RGBW at channel 510 exceeds 512", pair(platform, 2, 510, "RGBW")[Header.block0032]);
-                Assert.Equal("DMX address must be in range 1-512", pair(platform, 2, 600, "RGB")[Header.block0032]);
-                Assert.Equal("Valid fixtures are RGB, RGBW", pair(platform, 2, 10, "DIM")[Header.block0032]);
+                Assert.Equal("Channel 3 conflicts with Dmx Light #1 occupying 1-3", pair(platform, 2, 3, "RGB")[Header.startItem]);
+                Assert.Equal("Fixture RGBW at channel 510 exceeds 512", pair(platform, 2, 510, "RGBW")[Header.startItem]);
+                Assert.Equal("DMX address must be in range 1-512", pair(platform, 2, 600, "RGB")[Header.startItem]);
+                Assert.Equal("Valid fixtures are RGB, RGBW", pair(platform, 2, 10, "DIM")[Header.startItem]);
                 Assert.False(((DmxLight)platform.PairedDevices["DmxLight-2"].Light).isPlaced);
             }
         }

@@ -14,12 +14,12 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 {
     public class Platform : CPLLCSDKPlatform
     {
-        static private SOLNOTECBaseDevice platformDevice = new SOLNOTECBaseDevice { Name = Header.block0001, URL = Header.block0002 };
+        static private SOLNOTECBaseDevice platformDevice = new SOLNOTECBaseDevice { Name = Header.deviceName, URL = Header.deviceURL };
 
         private SOLNOTECDmx dmx = new SOLNOTECDmx();
         private string    lastLink;
 
-        public Platform(DriverControllerCreationArgs args, DriverImplementationResources resources) : base(args, resources, platformDevice, Header.block0003, Header.block0004)
+        public Platform(DriverControllerCreationArgs args, DriverImplementationResources resources) : base(args, resources, platformDevice, Header.moduleName, Header.sku)
         {
             try
             {
@@ -28,20 +28,20 @@ namespace SOLNOTEC.SDK.Enttec.Platform
             }
             catch (Exception exception)
             {
-                onException(Header.block0005, exception);
+                onException(Header.catchConstructor, exception);
             }
         }
 
         public override void Dispose()
         {
-            onConsole?.Invoke(Header.block0006);
+            onConsole?.Invoke(Header.consoleDispose);
             dmx.Dispose();
             base.Dispose();
         }
 
         protected override void handleDebug()
         {
-            onConsole?.Invoke(Header.block0007);
+            onConsole?.Invoke(Header.consoleHandleDebug);
 
             base.handleDebug();
 
@@ -50,7 +50,7 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
         private void establishIO()
         {
-            onConsole?.Invoke(Header.block0008);
+            onConsole?.Invoke(Header.consoleEstablishIO);
 
             PlatformIO = new CPLLCIO(platformOwner, platformResources);
 
@@ -61,10 +61,10 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
             PlatformIO.establishIP(string.Empty, 5568);
 
-            PlatformIO.addStep(Header.block0009);
+            PlatformIO.addStep(Header.dmxStep);
             PlatformIO.addLM(platformDevice.URL);
-            PlatformIO.addNumber(Header.block0010, Header.block0011, Header.block0012, 1, 1, 63999, true, false);
-            PlatformIO.addNumber(Header.block0013, Header.block0014, Header.block0015, 1, 1, 170, true, false);
+            PlatformIO.addNumber(Header.universeItem, Header.universeLabel, Header.universeDescription, 1, 1, 63999, true, false);
+            PlatformIO.addNumber(Header.lightsItem, Header.lightsLabel, Header.lightsDescription, 1, 1, 170, true, false);
 
             CPLLCIO.fillIn(PlatformIO.Args.Definition.Items);
 
@@ -74,7 +74,7 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
         private void establishDmx()
         {
-            onConsole?.Invoke(Header.block0016);
+            onConsole?.Invoke(Header.consoleEstablishDmx);
 
             dmx.onException = onException;
             dmx.onError     = onError;
@@ -88,59 +88,59 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
         protected override ConfigurationItemErrors ApplyConfigurationItems(DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId, IDictionary<string, DriverEntityValue?> values)
         {
-            onConsole?.Invoke(string.Format(Header.block0017, Header.block0003, action, stepId));
+            onConsole?.Invoke(string.Format(Header.consoleApplyConfigurationItems, Header.moduleName, action, stepId));
 
             try
             {
-                if (stepId == Header.block0018)
+                if (stepId == Header.licenseStep)
                     return null;
 
                 base.ApplyConfigurationItems(action, stepId, values);
 
                 if (action == DataDrivenConfigurationController.ApplyConfigurationAction.Refresh ||
-                    action == DataDrivenConfigurationController.ApplyConfigurationAction.Modify && stepId == Header.block0009)
+                    action == DataDrivenConfigurationController.ApplyConfigurationAction.Modify && stepId == Header.dmxStep)
                 {
                     if (knownErrors.Count == 0)
                         updateChain();
                 }
             }
             catch (Exception exception)
-                { onException(Header.block0019, exception); }
+                { onException(Header.catchApplyConfigurationItems, exception); }
 
             return handleApplyConfigurationItemsReturn();
         }
 
         private void updateChain()
         {
-            onConsole?.Invoke(Header.block0020);
+            onConsole?.Invoke(Header.consoleUpdateChain);
 
             List<DmxNode> li;
 
-            var host  = PlatformIO.getString(Header.block0021).Trim();
-            var port  = (int)PlatformIO.getLong(Header.block0022);
-            var basic = (int)PlatformIO.getLong(Header.block0010);
-            var extnd = (int)PlatformIO.getLong(Header.block0013);
+            var host  = PlatformIO.getString(Header.addressItem).Trim();
+            var port  = (int)PlatformIO.getLong(Header.portItem);
+            var basic = (int)PlatformIO.getLong(Header.universeItem);
+            var extnd = (int)PlatformIO.getLong(Header.lightsItem);
 
-            var link = string.Format(Header.block0041, host, port, basic, extnd);
+            var link = string.Format(Header.linkFormat, host, port, basic, extnd);
 
             if (link == lastLink)
                 return;
 
-            if (host == Header.block0042)
+            if (host == string.Empty)
             {
                 li = dmx.Find(2);
-                onConsole?.Invoke(string.Format(Header.block0023, Header.block0003, li.Count, string.Join(Header.block0024, li)));
+                onConsole?.Invoke(string.Format(Header.consoleUpdateChainFound, Header.moduleName, li.Count, string.Join(Header.listSeparator, li)));
 
                 if (li.Count == 0)
                 {
-                    invalidOption(Header.block0021, Header.block0025);
+                    invalidOption(Header.addressItem, Header.noNodeFound);
 
                     return;
                 }
 
                 if (li.Count > 1)
                 {
-                    invalidOption(Header.block0021, string.Format(Header.block0027, li.Count, string.Join(Header.block0024, li)));
+                    invalidOption(Header.addressItem, string.Format(Header.nodesFound, li.Count, string.Join(Header.listSeparator, li)));
 
                     return;
                 }
@@ -155,7 +155,7 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
         private void addDevice(SOLNOTECBaseDevice device)
         {
-            onConsole?.Invoke(Header.block0028 + device.ID + Header.block0029 + device.Name);
+            onConsole?.Invoke(Header.consoleAddDevice + device.ID + Header.consoleAddDeviceName + device.Name);
 
             try
             {
@@ -175,25 +175,25 @@ namespace SOLNOTEC.SDK.Enttec.Platform
                 establishPairedDevice(paired, device, paired.UxCategory);
             }
             catch (Exception exception)
-                { onException(Header.block0030, exception); }
+                { onException(Header.catchAddDevice, exception); }
         }
 
         private void establishPairing(CPLLCSDKPairedLight paired)
         {
-            onConsole?.Invoke(Header.block0031 + paired.Light.ID);
+            onConsole?.Invoke(Header.consoleEstablishPairing + paired.Light.ID);
 
             var address = (paired.Light.Number - 1) * DmxFixture.RGBW.Channels + 1;
 
             if (address + DmxFixture.RGBW.Channels - 1 > 512)
                 address = 1;
 
-            paired.UxPairing.addNumber(Header.block0032, Header.block0033, Header.block0034, address, 1, 512, true, false);
-            paired.UxPairing.addList(Header.block0035, Header.block0036, Header.block0037, DmxFixture.RGB.Name, DmxFixture.names(), true);
+            paired.UxPairing.addNumber(Header.startItem, Header.startLabel, Header.startDescription, address, 1, 512, true, false);
+            paired.UxPairing.addList(Header.fixtureItem, Header.fixtureLabel, Header.fixtureDescription, DmxFixture.RGB.Name, DmxFixture.names(), true);
         }
 
         private void applyPairing(CPLLCSDKPairedLight paired)
         {
-            onConsole?.Invoke(Header.block0038 + paired.Light.ID);
+            onConsole?.Invoke(Header.consoleApplyPairing + paired.Light.ID);
 
             try
             {
@@ -202,18 +202,18 @@ namespace SOLNOTEC.SDK.Enttec.Platform
                 if (lighting == null)
                     return;
 
-                var basic = (int      )paired.UxPairing.getLong(Header.block0032    );
-                var extnd = DmxFixture.find(paired.UxPairing.getString(Header.block0035));
+                var basic = (int      )paired.UxPairing.getLong(Header.startItem    );
+                var extnd = DmxFixture.find(paired.UxPairing.getString(Header.fixtureItem));
 
                 var error = lighting.setAddress(basic, extnd);
 
-                onConsole?.Invoke(string.Format(Header.block0039, Header.block0003, lighting.ID, basic, extnd, error));
+                onConsole?.Invoke(string.Format(Header.consoleApplyPairingResult, Header.moduleName, lighting.ID, basic, extnd, error));
 
                 if (error != string.Empty)
-                    paired.eDict[Header.block0032] = error;
+                    paired.eDict[Header.startItem] = error;
             }
             catch (Exception exception)
-                { onException(Header.block0040, exception); }
+                { onException(Header.catchApplyPairing, exception); }
         }
     }
 }

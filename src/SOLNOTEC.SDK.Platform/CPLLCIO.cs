@@ -62,7 +62,7 @@ namespace SOLNOTEC.SDK.Platform
         /// <summary>A read-only link, in a step of its own.</summary>
         public void addLM(string url)
         {
-            add(new ConfigurationItem { Id = Header.block0018, StepId = Header.block0018, Label = "License", Description = url, DefaultValue = new DriverEntityValue(url), IsReadOnly = true });
+            add(new ConfigurationItem { Id = Header.licenseStep, StepId = Header.licenseStep, Label = "License", Description = url, DefaultValue = new DriverEntityValue(url), IsReadOnly = true });
         }
 
         /// <summary>
@@ -70,8 +70,8 @@ namespace SOLNOTEC.SDK.Platform
         /// </summary>
         public void establishIP(string address, int port)
         {
-            add(new ConfigurationItem { Id = Header.block0021, Label = "Address", Description = "The node's IP address; empty to find it", DefaultValue = new DriverEntityValue(address) });
-            addNumber(Header.block0022, "Port", "The node's sACN port", port, 1, 65535, true, false);
+            add(new ConfigurationItem { Id = Header.addressItem, Label = "Address", Description = "The node's IP address; empty to find it", DefaultValue = new DriverEntityValue(address) });
+            addNumber(Header.portItem, "Port", "The node's sACN port", port, 1, 65535, true, false);
         }
 
         public void addNumber(string id, string label, string description, long value, long minimum, long maximum, bool required, bool readOnly)

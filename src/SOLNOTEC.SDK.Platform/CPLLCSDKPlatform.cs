@@ -97,7 +97,7 @@ namespace SOLNOTEC.SDK.Platform
 
         protected void invalidIPAddress()
         {
-            invalidOption(Header.block0021, "Invalid IP address");
+            invalidOption(Header.addressItem, "Invalid IP address");
         }
 
         protected void invalidOption(string id, string message)
