@@ -59,12 +59,12 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
             PlatformIO.onException = onException;
 
-            PlatformIO.establishIP(string.Empty, 5568);
+            PlatformIO.establishIP(string.Empty, SOLNOTECDmx.defaultPort);
 
             PlatformIO.addStep(Header.dmxStep);
             PlatformIO.addLM(platformDevice.URL);
-            PlatformIO.addNumber(Header.universeItem, Header.universeLabel, Header.universeDescription, 1, 1, 63999, true, false);
-            PlatformIO.addNumber(Header.lightsItem, Header.lightsLabel, Header.lightsDescription, 1, 1, 170, true, false);
+            PlatformIO.addNumber(Header.universeItem, Header.universeLabel, Header.universeDescription, 1, SOLNOTECDmx.universeMin, SOLNOTECDmx.universeMax, true, false);
+            PlatformIO.addNumber(Header.lightsItem, Header.lightsLabel, Header.lightsDescription, 1, 1, SOLNOTECDmx.lightsMax, true, false);
 
             CPLLCIO.fillIn(PlatformIO.Args.Definition.Items);
 
@@ -184,10 +184,10 @@ namespace SOLNOTEC.SDK.Enttec.Platform
 
             var address = (paired.Light.Number - 1) * DmxFixture.RGBW.Channels + 1;
 
-            if (address + DmxFixture.RGBW.Channels - 1 > 512)
+            if (address + DmxFixture.RGBW.Channels - 1 > SOLNOTECDmx.slots)
                 address = 1;
 
-            paired.UxPairing.addNumber(Header.startItem, Header.startLabel, Header.startDescription, address, 1, 512, true, false);
+            paired.UxPairing.addNumber(Header.startItem, Header.startLabel, Header.startDescription, address, 1, SOLNOTECDmx.slots, true, false);
             paired.UxPairing.addList(Header.fixtureItem, Header.fixtureLabel, Header.fixtureDescription, DmxFixture.RGB.Name, DmxFixture.names(), true);
         }
 
