@@ -19,18 +19,18 @@ namespace SOLNOTEC.Devices {
         public const int universeMax = 63999;
         public const int lightsMax = 170;
         public const int artNetPort = 6454;
-        private static readonly byte[] pollPayload = { (byte)'A', 0x72, 0x74, 0x2D, 0x4E, 0x65, 0x74, 0x00, 0x00, 0x20, 0x00, 0x0E, 0x00, 0x00 };
-        private static readonly byte[] artDmxHeader = { (byte)'A', 0x53, 0x43, 0x2D, (byte)'E', 0x31, 0x2E, 0x31, 0x37, 0x00, 0x00, 0x00 };
+        private static readonly byte[] pollPayload = { (byte)'A', (byte)'r', (byte)'t', (byte)'-', (byte)'N', (byte)'e', (byte)'t', 0x00, 0x00, 0x20, 0x00, 0x0E, 0x00, 0x00 };
+        private static readonly byte[] acnPacketIdentifier = { (byte)'A', (byte)'S', (byte)'C', (byte)'-', (byte)'E', (byte)'1', (byte)'.', (byte)'1', (byte)'7', 0x00, 0x00, 0x00 };
         private byte[] lastPacket;
         public List<DmxLight> Lights { get { lock (sync) { return lights.ToList(); } } }
 
         private int  universeNumber = 1;
         public int Universe { get { return universeNumber; } }
-        private void setUniverse(int b) { universeNumber = b; }
+        private void setUniverse(int value) { universeNumber = value; }
 
         private int  portNumber = defaultPort;
         public int Port { get { return portNumber; } }
-        private void setPort(int b) { portNumber = b; }
+        private void setPort(int value) { portNumber = value; }
 
         private int  priority = 100;
         public int Priority { get { return priority; } set { priority = value; } }
@@ -48,7 +48,7 @@ namespace SOLNOTEC.Devices {
         private SOLNOTECUdp sender;
         private SOLNOTECTimer keepAliveTimer;
         public byte[] LastPacket { get { return lastPacket; } }
-        private void setLastPacket(byte[] b) { lastPacket = b; }
+        private void setLastPacket(byte[] value) { lastPacket = value; }
 
         private readonly object sync = new object();
 
@@ -275,7 +275,7 @@ namespace SOLNOTEC.Devices {
                     Thread.Sleep(Math.Max(1, seconds) * 500);
                 }
             } catch (Exception ex) {
-                onException?.Invoke($"SOLNOTECDmx Find", ex);
+                onException?.Invoke("SOLNOTECDmx Find", ex);
             }
             finally {
                 if (udp != null) {
@@ -291,15 +291,15 @@ namespace SOLNOTEC.Devices {
             }
         }
 
-        internal void StageLight(DmxLight lo) {
-            onConsole?.Invoke($"SOLNOTECDmx StageLight lo {lo}");
+        internal void StageLight(DmxLight light) {
+            onConsole?.Invoke($"SOLNOTECDmx StageLight light {light}");
 
-            if (lo.isPlaced == false) {
+            if (light.isPlaced == false) {
                 return;
             }
 
             lock (sync) {
-                writeLight(lo);
+                writeLight(light);
             }
 
             SendPacket();
@@ -327,24 +327,24 @@ namespace SOLNOTEC.Devices {
             }
         }
 
-        private void writeLight(DmxLight lo) {
+        private void writeLight(DmxLight light) {
             byte[] data;
 
-            if (lo.isPlaced == false) {
+            if (light.isPlaced == false) {
                 return;
             }
 
-            data = lo.data();
+            data = light.data();
 
-            Array.Copy(data, 0, levels, lo.Start - 1, data.Length);
+            Array.Copy(data, 0, levels, light.Start - 1, data.Length);
         }
 
-        private void clearLight(DmxLight lo) {
-            if (lo.isPlaced == false) {
+        private void clearLight(DmxLight light) {
+            if (light.isPlaced == false) {
                 return;
             }
 
-            Array.Clear(levels, lo.Start - 1, lo.Channels);
+            Array.Clear(levels, light.Start - 1, light.Channels);
         }
 
         private void SendPacket() {
@@ -397,37 +397,37 @@ namespace SOLNOTEC.Devices {
             byte[] packet = new byte[126 + slots];
 
             packet[1] = 0x10;
-            Array.Copy(artDmxHeader, 0x00, packet, 4, artDmxHeader.Length);
-            setFlagsLength(packet, 0x10, packet.Length - 0x10);
+            Array.Copy(acnPacketIdentifier, 0, packet, 4, acnPacketIdentifier.Length);
+            setFlagsLength(packet, 16, packet.Length - 16);
 
             packet[21] = 4;
-            Array.Copy(cid, 0x00, packet, 22, cid.Length);
+            Array.Copy(cid, 0, packet, 22, cid.Length);
             setFlagsLength(packet, 38, packet.Length - 38);
 
             packet[43] = 2;
             byte[] name = Encoding.UTF8.GetBytes(SourceName ?? string.Empty);
-            Array.Copy(name, 0x00, packet, 44, Math.Min(name.Length, 0x3f));
-            packet['l'] = (byte)Math.Max(0, Math.Min(200, Priority));
-            packet['o'] = sequence++;
-            packet['q'] = (byte)(Universe >> 8);
-            packet['r'] = (byte)Universe;
+            Array.Copy(name, 0, packet, 44, Math.Min(name.Length, 63));
+            packet[108] = (byte)Math.Max(0, Math.Min(200, Priority));
+            packet[111] = sequence++;
+            packet[113] = (byte)(Universe >> 8);
+            packet[114] = (byte)Universe;
 
-            setFlagsLength(packet, 's', packet.Length - 's');
+            setFlagsLength(packet, 115, packet.Length - 115);
 
-            packet['u'] = (byte)'\x02';
-            packet['v'] = (byte)'¡';
-            packet[(int)'z'] = (byte)'\x01';
-            packet[(int)'{'] = (byte)'\x02';
+            packet[117] = 0x02;
+            packet[118] = 0xa1;
+            packet[122] = 0x01;
+            packet[123] = 0x02;
             packet[124] = 1;
 
-            Array.Copy(levels, 0x00, packet, (6 * 0x15), slots);
+            Array.Copy(levels, 0, packet, 126, slots);
 
             return packet;
         }
 
-        private static void setFlagsLength(byte[] b, int offset, int len) { 
-            b[offset + 0] = (byte)(0x70 | ((len >> 8) & 0x0f));
-            b[offset + 1] = (byte)len;
+        private static void setFlagsLength(byte[] packet, int offset, int len) { 
+            packet[offset + 0] = (byte)(0x70 | ((len >> 8) & 0x0f));
+            packet[offset + 1] = (byte)len;
         }
     }
 }
