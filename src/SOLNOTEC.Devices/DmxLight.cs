@@ -232,7 +232,7 @@ namespace SOLNOTEC.Devices
 
       double i = I;
 
-      SOLNOTEC.BaseClass.SOLNOTECLightDevice.RGBtoHSV(this);
+      SOLNOTECLightDevice.RGBtoHSV(this);
 
       I = i;
 

@@ -84,21 +84,19 @@ namespace SOLNOTEC.Devices
         node.Name = bytesToString(packet, 26, 18);
         node.LongName = bytesToString(packet, 44, 64);
 
-        var node2 = node;
-
         // A shorter packet does not say how many ports the node has, and
         // the node is still returned.
         if (packet.Length >= 174)
         {
-          node2.Ports = (packet[172] << 8) | packet[173];
+          node.Ports = (packet[172] << 8) | packet[173];
         }
 
         if (packet.Length >= 207)
         {
-          node2.MAC = BitConverter.ToString(packet, 201, 6).Replace('-', ':');
+          node.MAC = BitConverter.ToString(packet, 201, 6).Replace('-', ':');
         }
 
-        return node2;
+        return node;
       }
       catch
       {
