@@ -56,7 +56,7 @@ namespace SOLNOTEC.Tests
 
             using (new SOLNOTECTimer(() => once++, 0.05, false))
             using (new SOLNOTECTimer(() => { repeated++; throw new InvalidOperationException(); }, 0.05, true) { onException = (m, e) => errors++ })
-                Thread.Sleep(400);
+                SpinWait.SpinUntil(() => repeated >= 3, 5000);
 
             var stopped = repeated;
             Thread.Sleep(200);
